@@ -244,8 +244,8 @@ namespace DocumentCapture
 
 		private static bool ShouldDeleteBlankPage(IImageReader reader)
 		{
-			if (reader.GetProperty(string.Format(CultureInfo.InvariantCulture, "File.Barcode.{0}.Text", 0.ToString("D2", CultureInfo.InvariantCulture))) != null ||
-				reader.GetProperty(string.Format(CultureInfo.InvariantCulture, "File.OCR.{0}.Text", 0.ToString("D2", CultureInfo.InvariantCulture))) != null ||
+			if (reader.GetProperty("File.Barcode.Text") != null ||
+				reader.GetProperty("File.OCR.Text") != null ||
 				reader.GetProperty("Folder.Barcode.Text") != null ||
 				reader.GetProperty("Folder.OCR.Text") != null)
 			{
@@ -631,13 +631,13 @@ namespace DocumentCapture
 
 			private int GetActualPageIndex(int pageIndex)
 			{
-				// Counts skipped indices at or below pageIndex. With pages 0 and 2 skipped,
-				// pageIndex 1 maps to 3.
+				// Walks the skipped indices in order; each one at or below the index reached so far
+				// moves it on by one. With pages 0 and 2 skipped, pageIndex 1 maps to 3.
 				int skip = 0;
 
 				foreach (var index in skippedPageDict.Keys)
 				{
-					if(index <= pageIndex)
+					if(index <= skip + pageIndex)
 					{
 						skip++;
 					}

@@ -374,7 +374,7 @@ namespace DocumentCapture
         public string GetSaveFolder()
         {
             string saveFolder;
-            if (this.TargetFolderIndex == TargetFolderIndex.MyDocuments)
+            if (this.TargetFolderIndex == TargetFolderIndex.Documents)
             {
                 saveFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             }
@@ -399,7 +399,7 @@ namespace DocumentCapture
             doc.Load(fileName);
 
             Format = (SaveFormat)doc.GetValueAsInt(SaveKey, "FileFormat", (int)SaveFormat.JPEG);
-            TargetFolderIndex = (TargetFolderIndex)doc.GetValueAsInt(SaveKey, "TargetFolderIndex", (int)TargetFolderIndex.MyDocuments);
+            TargetFolderIndex = (TargetFolderIndex)doc.GetValueAsInt(SaveKey, "TargetFolderIndex", (int)TargetFolderIndex.Documents);
             TargetFolder = doc.GetValueAsString(SaveKey, "TargetFolder", string.Empty);
 
             FileNamingScheme = new FileNamingScheme();
@@ -418,7 +418,7 @@ namespace DocumentCapture
 
             string categoryName = sectionName;
             Format = (SaveFormat)doc.GetValueAsInt(categoryName, "FileFormat", (int)SaveFormat.JPEG);
-            TargetFolderIndex = (TargetFolderIndex)doc.GetValueAsInt(categoryName, "TargetFolderIndex", (int)TargetFolderIndex.MyDocuments);
+            TargetFolderIndex = (TargetFolderIndex)doc.GetValueAsInt(categoryName, "TargetFolderIndex", (int)TargetFolderIndex.Documents);
             TargetFolder = doc.GetValueAsString(categoryName, "TargetFolder", string.Empty);
 
             FileNamingScheme = new FileNamingScheme();

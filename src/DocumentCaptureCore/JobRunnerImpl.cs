@@ -395,7 +395,7 @@ namespace DocumentCaptureCore
 			if(pi.ScanProfile.SaveSettings.TargetFolderIndex == TargetFolderIndex.Custom) {
 				folderPath = pi.ScanProfile.SaveSettings.TargetFolder;
 			} else {
-				if(pi.ScanProfile.SaveSettings.TargetFolderIndex == TargetFolderIndex.My_Documents) {
+				if(pi.ScanProfile.SaveSettings.TargetFolderIndex == TargetFolderIndex.Documents) {
 					folderPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 				} else {
 					folderPath = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
@@ -447,6 +447,9 @@ namespace DocumentCaptureCore
 		public void Save(IFileNameGenerator nameSource, IFileNameStore nameStore) {
 			for(int i = 0; i < files.Count; i++) {
 				string name = nameSource.CreateFileName(i);
+				if(string.IsNullOrEmpty(name)) {
+					continue;
+				}
 				try {
 					if(cancelRequested)
 						break;

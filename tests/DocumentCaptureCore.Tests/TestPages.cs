@@ -33,9 +33,9 @@ namespace DocumentCaptureCore.Tests
 			});
 		}
 
-		public static string Barcode(string folder, string name, string value)
+		public static string Barcode(string folder, string name, string value, BarcodeFormat format = BarcodeFormat.CODE_128)
 		{
-			BarcodeWriter writer = new BarcodeWriter() { Format = BarcodeFormat.CODE_128, Options = new EncodingOptions() { Width = 500, Height = 160, Margin = 10 } };
+			BarcodeWriter writer = new BarcodeWriter() { Format = format, Options = new EncodingOptions() { Width = 400, Height = format == BarcodeFormat.QR_CODE ? 400 : 160, Margin = 10 } };
 			return Draw(folder, name, g => {
 				using (Bitmap code = writer.Write(value)) {
 					g.DrawImage(code, 60, 60, code.Width, code.Height);

@@ -67,7 +67,7 @@ namespace DocumentCaptureCore.Tests
 		}
 
 		[Fact]
-		public void BlankPageSkipWithBarcodeNamingDropsTheBlankPageInSoftware()
+		public void BlankPageSkipDropsTheBlankPage()
 		{
 			string pages = TestPages.NewFolder();
 			TestPages.Barcode(pages, "page1", "INV-7");
@@ -81,6 +81,13 @@ namespace DocumentCaptureCore.Tests
 
 			Assert.Equal(ProjectResultCode.Success, TestJobs.Run(job, pages));
 			Assert.Equal(new[] { "INV-7.jpg", "[Barcode].jpg" }, TestJobs.Files(saved));
+
+			// Without recognition the scanner itself skips the blank page.
+			string scannerSaved = TestPages.NewFolder();
+			ProjectInfo scannerJob = TestJobs.NewJob(scannerSaved, SaveFormat.PDF);
+			scannerJob.ScanProfile.BlankPageSkip = true;
+			Assert.Equal(ProjectResultCode.Success, TestJobs.Run(scannerJob, pages));
+			Assert.Equal(2, TestJobs.PdfPageCount(Path.Combine(scannerSaved, TestJobs.Files(scannerSaved).Single())));
 		}
 
 		[Fact]

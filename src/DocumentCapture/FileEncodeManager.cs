@@ -354,7 +354,7 @@ namespace DocumentCapture
 			// offset by the source index where it starts.
 			fgn.FileBaseIndex = fileIndex;
 
-			this.prevProgress = (fileIndex + 1) / (double)this.sources.Count;
+			this.prevProgress = fileIndex / (double)this.sources.Count;
 		}
 
 		private static void PrepareTime(FileNameGenerator fgn)

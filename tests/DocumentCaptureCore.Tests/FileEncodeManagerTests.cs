@@ -32,11 +32,14 @@ namespace DocumentCaptureCore.Tests
 		}
 
 		// As JobRunnerImpl.DoSave joins them: a reader of each page of the database.
-		static FileEncodeManager Save(InnerImageDB db, SaveSetting setting, FileNameRequiredDelegate fileNameRequired)
+		static FileEncodeManager Save(InnerImageDB db, SaveSetting setting, FileNameRequiredDelegate fileNameRequired, List<int> progress = null)
 		{
 			FileEncodeManager manager = new FileEncodeManager();
 			for (int i = 0; i < db.ItemCount; i++) {
 				manager.AddSourceFile(db.GetImageReader(i));
+			}
+			if (progress != null) {
+				manager.ProgressChanged += (sender, e) => progress.Add(e.ProgressPercentage);
 			}
 			manager.Save(setting, fileNameRequired);
 			return manager;
@@ -85,13 +88,16 @@ namespace DocumentCaptureCore.Tests
 			Directory.CreateDirectory(Path.Combine(saved, "Box01"));
 			File.WriteAllText(Path.Combine(saved, "Box01", stem + "001.jpg"), "earlier");
 
+			List<int> progress = new List<int>();
 			using (InnerImageDB db = Pages(4)) {
 				db.SetImageProperty(2, "IsSeparator", true);
-				Save(db, setting, null);
+				Save(db, setting, null, progress);
 			}
 
 			Assert.Equal(new[] { "Box01/" + stem + "001.jpg", "Box01/" + stem + "002.jpg", "Box01/" + stem + "003.jpg",
 				"Box02/" + stem + "001.jpg", "Box02/" + stem + "002.jpg" }, TestJobs.Files(saved));
+			// The first file ends at 2 of 4 pages (50); the second file's pages count on from there.
+			Assert.Equal(new[] { 37, 75, 50, 75, 100, 100 }, progress);
 		}
 
 		[Theory]

@@ -114,7 +114,7 @@ namespace DocumentCaptureCore.Tests
 			Assert.Equal(new[] { "BOX1/INV-1.pdf", "BOX2/INV-2.pdf" }, TestJobs.Files(saved));
 
 			string ocrPages = TestPages.NewFolder();
-			TestPages.Text(ocrPages, "page1", "INVOICE42");
+			TestPages.Text(ocrPages, "page1", "INVOICE 42");
 			string ocrSaved = TestPages.NewFolder();
 			ProjectInfo ocrJob = TestJobs.NewJob(ocrSaved, SaveFormat.JPEG);
 			OcrCharacterNamingItem ocr = new OcrCharacterNamingItem();
@@ -124,7 +124,7 @@ namespace DocumentCaptureCore.Tests
 			ocrJob.ScanProfile.SaveSettings.FileNamingScheme.Add(ocr);
 
 			Assert.Equal(ProjectResultCode.Success, TestJobs.Run(ocrJob, ocrPages));
-			Assert.Equal(new[] { "INVOICE42.jpg" }, TestJobs.Files(ocrSaved));
+			Assert.Equal(new[] { "INVOICE 42.jpg" }, TestJobs.Files(ocrSaved));
 		}
 
 		[Fact]

@@ -134,7 +134,8 @@ namespace Mivolix.Imaging.Filter
 			if (chars.Length == 0) {
 				return null;
 			}
-			return chars.ToString();
+			// The space stays allowed, so that the words read are kept apart.
+			return chars.Append(' ').ToString();
 		}
 
 		// The tesseract language of a DocumentCapture.OcrLanguage value.

@@ -9,20 +9,12 @@ namespace Mivolix.Imaging.IO
 	public class FileEncoderFactory2 : IFileEncoderFactory2
 	{
 		/// <summary>
-		/// Initializes a new instance of the <see cref="FileEncoderFactory2"/> class.
-		/// </summary>
-		public FileEncoderFactory2()
-		{
-		}
-
-		/// <summary>
 		/// Creates an encoder of the type.
 		/// </summary>
 		public IFileEncoder2 CreateEncoder(FileType type)
 		{
 			switch (type) {
 				case FileType.Bmp:
-					return new BitmapFileEncoder(type);
 				case FileType.Jpeg:
 					return new BitmapFileEncoder(type);
 				case FileType.Tiff:

@@ -84,6 +84,8 @@ namespace DocumentCaptureCore {
 				JobChannel channel=new JobChannel();
 				return channel.IsRunning;
 			} catch( Exception ) {
+				// The channel is unregistered, so a later try can register its own.
+				Dispose();
 			}
 			return false;
 		}

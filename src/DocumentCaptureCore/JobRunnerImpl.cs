@@ -159,10 +159,10 @@ namespace DocumentCaptureCore
 				}
 			}
 			for(int i = 0; i < saveSetting.JobSeparationSettings.FilterCount; i++) {
-				if(saveSetting.JobSeparationSettings.GetItem(i) is BarcodeCharacterNamingItem) {
+				if(saveSetting.JobSeparationSettings.GetItem(i) is BarcodeFilterSetting) {
 					return true;
 				}
-				if(saveSetting.JobSeparationSettings.GetItem(i) is OcrCharacterNamingItem) {
+				if(saveSetting.JobSeparationSettings.GetItem(i) is OcrFilterSetting) {
 					return true;
 				}
 			}
@@ -235,9 +235,10 @@ namespace DocumentCaptureCore
 				saveProgressHandler = progressCallback.SaveProgressChangedEvent;
 			}
 			FileEncodeManager resultManager = DoSave(device.ModelId, pi.Id, pi.ScanProfile.SaveSettings, saveProgressHandler, imageDb1, fileNameRequiredDelegate, 0);
-			DoSave(device.ModelId, pi.Id, pi.ScanProfile.SaveSettings2, saveProgressHandler, imageDb2, fileNameRequiredDelegate, 1);
+			FileEncodeManager resultManager2 = DoSave(device.ModelId, pi.Id, pi.ScanProfile.SaveSettings2, saveProgressHandler, imageDb2, fileNameRequiredDelegate, 1);
 
 			List < TargetFileInfo > targets = CreateTargetFileInfo(resultManager, pi.ScanProfile.SaveSettings);
+			targets.AddRange(CreateTargetFileInfo(resultManager2, pi.ScanProfile.SaveSettings2));
 			ProgressChangedEventHandler actionProgressHandler=null;
 			if(progressCallback != null) {
 				actionProgressHandler = progressCallback.ActionProgressChangedEvent;

@@ -98,10 +98,15 @@ namespace DocumentCaptureCore.Tests
 			ProjectInfo job = TestJobs.NewJob(first, SaveFormat.JPEG);
 			job.ScanProfile.CustomDSData = "[ScanSettings]\r\nDualImageOutput=1\r\n";
 			job.ScanProfile.SaveSettings2 = new SaveSetting() { Format = SaveFormat.TIFF, TargetFolderIndex = TargetFolderIndex.Custom, TargetFolder = second };
+			job.Action = new ActionProject() { TypeId = TestJobs.PluginTypeId, Uid = Guid.NewGuid() };
 
-			Assert.Equal(ProjectResultCode.Success, TestJobs.Run(job, ThreePages()));
+			using (TestJobs.InstallPlugin()) {
+				Assert.Equal(ProjectResultCode.Success, TestJobs.Run(job, ThreePages()));
+			}
 			Assert.Equal(3, TestJobs.Files(first).Count(file => file.EndsWith(".jpg", StringComparison.Ordinal)));
 			Assert.Equal(3, TestJobs.Files(second).Count(file => file.EndsWith(".tif", StringComparison.Ordinal)));
+			// The action gets the files of both streams.
+			Assert.Equal(6, ((string[]) AppDomain.CurrentDomain.GetData("RecordingAction.Files")).Length);
 		}
 
 		[Fact]

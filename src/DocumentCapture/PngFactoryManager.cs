@@ -131,22 +131,24 @@ namespace DocumentCapture
 					// full.
 					if (lineIndex >= 0 && lineIndex < this.Height) {
 						BitmapData data = null ;
+						bool written = false;
 						try {
 							// Locking a one-row rectangle gives a Scan0 pointing at that row only,
 							// and the whole locked stride is copied, so buffer must hold at least
 							// Stride bytes.
 							data = this.bmp.LockBits(new Rectangle(0, lineIndex, this.Width, 1), System.Drawing.Imaging.ImageLockMode.ReadWrite, this.bmp.PixelFormat);
 							System.Runtime.InteropServices.Marshal.Copy(buffer, 0, data.Scan0, data.Stride);
+							written = true;
 						} catch {
 						}
 						
-						// Unlock only when the lock succeeded; a failed lock or copy still counts
-						// the row as written.
+						// Unlock only when the lock succeeded; a failed lock or copy moves on to
+						// the next row and returns false.
 						if (data != null ) {
 							this.bmp.UnlockBits(data);
 						}	
 						lineIndex++;
-						return true;
+						return written;
 					}
 					
 					return false;
@@ -158,15 +160,14 @@ namespace DocumentCapture
 				
 				public void Dispose()
 				{
-					// Saving happens here, so a writer that is never disposed leaves no file; save
-					// or dispose errors are swallowed and the bitmap is dropped either way.
+					// Saving happens here, so a writer that is never disposed leaves no file; a
+					// save error is passed on, and the bitmap is released either way.
 					try {
 						this.bmp.Save(this.fileName , format);
+					} finally {
 						this.bmp.Dispose();
-					} catch {
+						this.bmp = null;
 					}
-					
-					this.bmp = null;
 				}
 				#endregion
 			}

@@ -61,6 +61,14 @@ namespace DocumentCaptureCore.Tests
 			Assert.Equal(ProjectResultCode.Success, TestJobs.Run(deleting, ThreePages()));
 			Assert.Empty(TestJobs.Files(sent));
 
+			// A PNG that cannot be written, as a folder holds its name, is no result.
+			string blocked = TestPages.NewFolder();
+			Directory.CreateDirectory(Path.Combine(blocked, "page.png"));
+			ProjectInfo png = TestJobs.NewJob(blocked, SaveFormat.PNG);
+			png.ScanProfile.SaveSettings.FileNamingScheme = new FileNamingScheme();
+			png.ScanProfile.SaveSettings.FileNamingScheme.Add(new FixedStringCharacterNamingItem("page", false));
+			Assert.Equal(ProjectResultCode.ErrorNoDocument, TestJobs.Run(png, ThreePages()));
+
 			ProjectInfo unknownAction = TestJobs.NewJob(sent, SaveFormat.PDF);
 			unknownAction.Action = new ActionProject() { TypeId = Guid.NewGuid() };
 			Assert.Throws<ActionException>(() => TestJobs.Run(unknownAction, ThreePages()));

@@ -53,12 +53,13 @@ namespace DocumentCapture
         #region Secured Data
         /// <summary>
         /// Name of a sectio to indicate a method of secured data. 
-        /// 0 means DES. 
+        /// 0 means DES, read from earlier files only; 1 means protected for the current user. 
         /// </summary>
         private const string SecureMethodKey = "SecureKeyMethod";
 
         /// <summary>
         /// A key sequence string for encryption. !!! To keep in Secret !!!
+        /// Only decrypts what earlier files stored by DES.
         /// </summary>
         private const string SecureKeySeq = "SECURE_KEY_PLACEHOLDER";
 
@@ -76,6 +77,26 @@ namespace DocumentCapture
         /// </summary>
         internal static class KeyUtility {
             #region Encryption & Decrytion
+            /// <summary>
+            /// Protects the string for the current user, with no key kept in the program.
+            /// </summary>
+            /// <param name="text">Text to protect.</param>
+            /// <returns>base64 encoded protected data</returns>
+            public static string ProtectString(string text)
+            {
+                return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(text), null, DataProtectionScope.CurrentUser));
+            }
+
+            /// <summary>
+            /// Returns the string that ProtectString protected.
+            /// </summary>
+            /// <param name="text">base64 encoded protected data</param>
+            /// <returns>raw string</returns>
+            public static string UnprotectString(string text)
+            {
+                return Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(text), null, DataProtectionScope.CurrentUser));
+            }
+
             /// <summary>
             /// Encrypts the string.
             /// </summary>
@@ -232,6 +253,11 @@ namespace DocumentCapture
                 {
                     return KeyUtility.DecryptString(settings[formatName][keyName], SecureKeySeq);
                 } 
+                if (IsSecureData(format, keyName) && settings[formatName].ContainsKey(SecureMethodKey) && settings[formatName][SecureMethodKey] == "1"
+                    && !string.IsNullOrEmpty(settings[formatName][keyName]))
+                {
+                    return KeyUtility.UnprotectString(settings[formatName][keyName]);
+                }
                 return settings[formatName][keyName];
             }
             else
@@ -257,9 +283,20 @@ namespace DocumentCapture
             // Save setting user's password encrypted
             if (IsSecureData(format, keyName) && !string.IsNullOrEmpty(value))
             {
-                // write down. // Encrypted by DES
-                settings[formatName][keyName] = KeyUtility.EncryptString(value, SecureKeySeq);
-                settings[formatName][SecureMethodKey] = "0"; // note: version-specific information: DES.
+                // Passwords an earlier file stored by DES are protected anew, so one method holds for the format.
+                if (settings[formatName].ContainsKey(SecureMethodKey) && settings[formatName][SecureMethodKey] == "0")
+                {
+                    foreach (string name in new List<string>(settings[formatName].Keys))
+                    {
+                        if (IsSecureData(format, name) && !string.IsNullOrEmpty(settings[formatName][name]))
+                        {
+                            settings[formatName][name] = KeyUtility.ProtectString(KeyUtility.DecryptString(settings[formatName][name], SecureKeySeq));
+                        }
+                    }
+                }
+                // write down. // Protected for the current user
+                settings[formatName][keyName] = KeyUtility.ProtectString(value);
+                settings[formatName][SecureMethodKey] = "1"; // note: version-specific information: user data protection.
             }
             else
             {

@@ -17,9 +17,9 @@ namespace DocumentCapture
 		public BarcodeSetting()
 		{
 			this.DetectAllArea = true;
-			// The area is stored as fractions of the page, not pixels; this default starts at the
-			// page centre.
-			this.TargetArea = new RectangleF(0.5f, 0.5f, 1, 0.5f);
+			// The area is stored as fractions of the page, not pixels; this default is the lower
+			// half of the page.
+			this.TargetArea = new RectangleF(0, 0.5f, 1, 0.5f);
 			this.TargetType = BarcodeType.CODABAR | BarcodeType.CODE128 | BarcodeType.CODE39 | BarcodeType.UPC | BarcodeType.ITF | BarcodeType.QR | BarcodeType.PDF417;
 			this.MaxTextLength = DefaultManager.BarcodeMaxLength;
 		}
@@ -123,9 +123,9 @@ namespace DocumentCapture
 		/// <param name="rootKey">設定ルートキー</param>
 		public void Load(String fileName, String rootKey)
 		{
-			// Sections are named "root.BarcodeSetting", matching what Save(fileName, rootKey)
-			// writes for a non-empty root.
-			LoadWithKey(fileName, rootKey + "." + KeyName);
+			// Sections are named "root.BarcodeSetting", or "BarcodeSetting" for an empty root,
+			// matching what Save(fileName, rootKey) writes.
+			LoadWithKey(fileName, String.IsNullOrEmpty(rootKey) ? KeyName : rootKey + "." + KeyName);
 		}
 		#endregion
 		

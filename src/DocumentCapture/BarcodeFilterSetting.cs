@@ -44,13 +44,12 @@ namespace DocumentCapture
 		}
 
 		/// <summary>
-		/// Saves the TypeId and the barcode settings to the section.
+		/// Saves the barcode settings to the section.
 		/// </summary>
 		public void Save(string fileName, string sectionName)
 		{
 			IniDocument document = new IniDocument();
 			document.Load(fileName);
-			document.SetValueAsString(sectionName, "TypeId", this.TypeId.ToString());
 			this.BarcodeSettings.Save(document, sectionName);
 			document.Save(fileName);
 		}

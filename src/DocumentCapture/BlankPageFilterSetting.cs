@@ -41,13 +41,12 @@ namespace DocumentCapture
 		}
 
 		/// <summary>
-		/// Saves the TypeId and the detection level to the section.
+		/// Saves the detection level to the section.
 		/// </summary>
 		public void Save(string fileName, string sectionName)
 		{
 			IniDocument document = new IniDocument();
 			document.Load(fileName);
-			document.SetValueAsString(sectionName, "TypeId", this.TypeId.ToString());
 			document.SetValueAsInt(sectionName, "DetectionLevel", (int) this.DetectionLevel);
 			document.Save(fileName);
 		}

@@ -144,9 +144,11 @@ namespace DocumentCapture
 				string section = SaveKey + ".Item" + i.ToString (CultureInfo.InvariantCulture);
 				IImageFilterSetting filter = items [i];
 				filter.Save (fileName, section);
-				// This TypeId is set on the in-memory document after its Save call and is not
-				// written again here.
+				// The file is read again with the filter's keys in it, and the TypeId is written
+				// beside them.
+				doc.Load (fileName);
 				doc.SetValueAsString (section, "TypeId", filter.TypeId.ToString ());
+				doc.Save (fileName);
 			}
 		}
 
@@ -170,7 +172,9 @@ namespace DocumentCapture
 				section = parentSetction + "." + SaveKey + ".Item" + i.ToString (CultureInfo.InvariantCulture);
 				IImageFilterSetting filter = items [i];
 				filter.Save (@file, section);
+				doc.Load (@file);
 				doc.SetValueAsString (section, "TypeId", filter.TypeId.ToString ());
+				doc.Save (@file);
 			}
 		}
 
@@ -185,6 +189,8 @@ namespace DocumentCapture
 					IImageFilterSetting temp = items [i];
 					items [i] = items [0];
 					items [0] = temp;
+					return;
+				} else if (items [i].TypeId == typeId) {
 					return;
 				}
 			}

@@ -17,8 +17,8 @@ namespace DocumentCapture
 		public OcrSetting()
 		{
 			this.DetectAllArea = false;
-			// The area is stored as fractions of the page; this default starts at the page centre.
-			this.TargetArea = new RectangleF(0.5f , 0.5f , 1, 0.5f);
+			// The area is stored as fractions of the page; this default is the lower half of the page.
+			this.TargetArea = new RectangleF(0 , 0.5f , 1, 0.5f);
 			this.FontType	= OcrFontType.OCRB;
 			this.TargetCharacter = OcrTargetCharacter.SmallAlphabet | OcrTargetCharacter.CapitalAlphabet | OcrTargetCharacter.Numeric | OcrTargetCharacter.Symbol;
 			this.MaxTextLength = DefaultManager.OcrMaxLength;
@@ -95,8 +95,8 @@ namespace DocumentCapture
 		/// <param name="rootKey">設定ルートキー</param>
 		public void Load(String fileName, String rootKey)
 		{
-			// Builds "root.OCRSetting", the same name Save writes for a non-empty root key.
-			LoadWithKey(fileName, rootKey + ".OCRSetting");
+			// Builds "root.OCRSetting", or "OCRSetting" for an empty root key, the same name Save writes.
+			LoadWithKey(fileName, String.IsNullOrEmpty(rootKey) ? KeyName : rootKey + ".OCRSetting");
 		}
 		
 		private void LoadWithKey(String fileName, String saveKey)

@@ -61,6 +61,8 @@ namespace DocumentCapture
 			IconFile = pi.IconFile;
 			ShowFlag = pi.ShowFlag;
 			DeleteFileAfterSent = pi.DeleteFileAfterSent;
+			AppRegKey = pi.AppRegKey;
+			AppExeName = pi.AppExeName;
 			ScanProfile = new ScanSetting (pi.ScanProfile);
 			OrderHint = pi.OrderHint;
 		}
@@ -129,7 +131,7 @@ namespace DocumentCapture
 				if (Predefined) {
 					// Predefined projects use an icon in a folder named after the project file;
 					// others share one custom icon.
-					path = dir + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension (fileName) + "\\icon.png";
+					path = Path.Combine (dir, Path.GetFileNameWithoutExtension (fileName)) + "\\icon.png";
 				} else {
 					path = SpecialPath.AppInfoFolder + "\\Custom Project\\icon.png";
 				}
@@ -190,7 +192,7 @@ namespace DocumentCapture
 
 			// Saving always moves the scan settings to "<Uid>.scp" beside the project file and
 			// records that path, replacing any loaded name.
-			ScanSettingFile = Path.GetDirectoryName (ProjectFile) + Path.DirectorySeparatorChar + Uid.ToString () + ".scp";
+			ScanSettingFile = Path.Combine (Path.GetDirectoryName (ProjectFile), Uid.ToString () + ".scp");
 			document.SetValueAsString (LaunchKey, "ScanSetting", ScanSettingFile);
 			ScanProfile.Save (ScanSettingFile);
 		}
@@ -213,6 +215,8 @@ namespace DocumentCapture
 				string pathName = (string) Microsoft.Win32.Registry.GetValue (subKeyName, valueName, string.Empty);
 				return File.Exists (pathName);
 			} catch (System.Security.SecurityException) {
+			} catch (ArgumentException) {
+				// The key is empty or does not start with a registry root.
 			}
 			return false;
 		}

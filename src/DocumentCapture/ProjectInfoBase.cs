@@ -49,7 +49,7 @@ namespace DocumentCapture
 				}
 				// Support data for a project sits in a folder named by its Uid beside the project
 				// file, e.g. "C:\P\job.ini" gives "C:\P\<Uid>".
-				return Path.GetDirectoryName (ProjectFile) + Path.DirectorySeparatorChar + Uid.ToString ();
+				return Path.Combine (Path.GetDirectoryName (ProjectFile), Uid.ToString ());
 			}
 		}
 
@@ -115,11 +115,10 @@ namespace DocumentCapture
 			document.SetValueAsInt (LaunchKey, "ProjectID", Id);
 			document.SetValueAsString (LaunchKey, "ProjectUid", Uid.ToString ());
 			// Overwritten with NoActionId below whenever Action is set.
-			document.SetValueAsInt (LaunchKey, "ActionID", Action.Id);
+			document.SetValueAsInt (LaunchKey, "ActionID", Action != null ? Action.Id : NullId);
 			document.SetValueAsString (LaunchKey, "ProjectType", ProjectUtility.CreateHexString (ProjectTypeMask));
 			document.SetValueAsString (LaunchKey, "ProjectVersion", "3.0");
 			document.SetValueAsString (EventLaunchKey, "ProjectAppName", string.Empty);
-			// Action.Id is read above before this null check, so a null Action fails there first.
 			if (Action != null) {
 				document.SetValueAsString (EventLaunchKey, "ExtActionUid",
 											Action.Uid.ToString ());
@@ -135,7 +134,7 @@ namespace DocumentCapture
 			string name = Path.GetFileNameWithoutExtension (fileName);
 			// A folder named by the Uid takes priority over the project file name when locating
 			// the caption strings; Uid must be loaded before this call.
-			if (Directory.Exists (dir + Path.DirectorySeparatorChar + Uid.ToString ())) {
+			if (Directory.Exists (Path.Combine (dir, Uid.ToString ()))) {
 				name = Uid.ToString ();
 			}
 			// Caption and description are kept apart from the project file, in String.def, and are

@@ -137,7 +137,7 @@ namespace DocumentCapture
         
         private static string GetStringFileName(string baseDir, string name)
         {
-            string stringDir = baseDir + "\\" + name;
+            string stringDir = Path.Combine(baseDir, name);
             System.Globalization.CultureInfo current = Thread.CurrentThread.CurrentUICulture;
             string str = current.IetfLanguageTag;
             str = str.Replace('-', '_');            

@@ -193,8 +193,9 @@ namespace DocumentCapture
             // moved together. The side file is written beside the settings file.
             this.ExtProfilePath = Path.GetFileNameWithoutExtension(file) + ".ssf";
             ini.SetValueAsString(ScanSetting.AdvancedKey, "ExtProfilePath", this.ExtProfilePath);
-            // No side file is written when CustomDSData is empty, but ExtProfilePath is still
-            // recorded. Loading tolerates the missing file.
+            // No side file is written when CustomDSData is empty, and one left from an earlier
+            // save is deleted, but ExtProfilePath is still recorded. Loading tolerates the
+            // missing file.
             this.SaveCustomDSData(Path.Combine(Path.GetDirectoryName(file), Path.GetFileNameWithoutExtension(file) + ".ssf"));
 
             // The ini file is written first, and SaveSettings then writes to the same file. If
@@ -243,6 +244,7 @@ namespace DocumentCapture
         {
             if (string.IsNullOrEmpty(this.CustomDSData))
             {
+                File.Delete(profilePath);
                 return;
             }
 

@@ -128,6 +128,22 @@ namespace DocumentCaptureCore.Tests
 		}
 
 		[Fact]
+		public void BarcodeInTheDefaultAreaNamesTheFile()
+		{
+			string pages = TestPages.NewFolder();
+			TestPages.Barcode(pages, "page1", "LOW-1", BarcodeFormat.CODE_128, 800);
+			string saved = TestPages.NewFolder();
+			ProjectInfo job = TestJobs.NewJob(saved, SaveFormat.JPEG);
+			BarcodeCharacterNamingItem barcode = new BarcodeCharacterNamingItem();
+			barcode.BarcodeSettings.DetectAllArea = false;
+			job.ScanProfile.SaveSettings.FileNamingScheme = new FileNamingScheme();
+			job.ScanProfile.SaveSettings.FileNamingScheme.Add(barcode);
+
+			Assert.Equal(ProjectResultCode.Success, TestJobs.Run(job, pages));
+			Assert.Equal(new[] { "LOW-1.jpg" }, TestJobs.Files(saved));
+		}
+
+		[Fact]
 		public void MissingBarcodeAsksTheConfirmationWindow()
 		{
 			string pages = TestPages.NewFolder();

@@ -45,6 +45,7 @@ namespace DocumentCaptureCore.Tests
 			save.JobSeparationSettings.AddFilter(ocr);
 			save.FileFormatSettings.SetData(SaveFormat.PDF, "OpenEncryptPassword", "secret");
 			scan.SaveSettings2 = new SaveSetting() { Format = SaveFormat.TIFF, TargetFolderIndex = TargetFolderIndex.Custom, TargetFolder = dir };
+			scan.SaveSettings2.JobSeparationSettings.AddFilter(new BlankPageFilterSetting());
 
 			job.Save(file);
 			string scanFile = Path.Combine(dir, job.Uid + ".scp");
@@ -70,6 +71,7 @@ namespace DocumentCaptureCore.Tests
 			Assert.Equal(SaveFormat.PDF, loadedScan.SaveSettings.Format);
 			Assert.Equal(dir, loadedScan.SaveSettings.GetSaveFolder());
 			Assert.Equal(SaveFormat.TIFF, loadedScan.SaveSettings2.Format);
+			Assert.IsType<BlankPageFilterSetting>(loadedScan.SaveSettings2.JobSeparationSettings.GetItem(0));
 
 			FileNamingScheme scheme = loadedScan.SaveSettings.FileNamingScheme;
 			Assert.Equal(5, scheme.Count);
@@ -90,8 +92,54 @@ namespace DocumentCaptureCore.Tests
 			Assert.Equal(OcrLanguage.LNG_1BYTE_FR, ((OcrFilterSetting) separation.GetItem(0)).OcrSettings.Language);
 			Assert.Equal("secret", loadedScan.SaveSettings.FileFormatSettings.GetData(SaveFormat.PDF, "OpenEncryptPassword", string.Empty));
 
+			// Driver data cleared and saved again stays cleared.
+			loadedScan.CustomDSData = null;
+			loaded.Save(file);
+			Assert.Null(new ProjectInfo(file, false).ScanProfile.CustomDSData);
+
 			loaded.DeleteProjectFile();
 			Assert.Empty(Directory.GetFileSystemEntries(dir));
+		}
+
+		[Fact]
+		public void ProjectSavedByABareFileNameKeepsItsFilesBesideIt()
+		{
+			string dir = TestPages.NewFolder();
+			File.WriteAllText(Path.Combine(dir, "app.ini"), "[Launch]\r\nActionID=900\r\n[Event_Launch_Win]\r\nReg=\r\nPath=app.exe\r\n");
+			string workingFolder = Environment.CurrentDirectory;
+			Environment.CurrentDirectory = dir;
+			try {
+				ProjectInfo app = new ProjectInfo("app.ini", false);
+				Assert.False(app.IsActionValid);
+
+				ProjectInfo copy = new ProjectInfo(app) { Name = "Copy" };
+				Assert.False(copy.IsActionValid);
+				copy.Save("copy.ini");
+				Assert.True(File.Exists(Path.Combine(dir, copy.Uid.ToString(), "String.def")));
+				Assert.True(File.Exists(Path.Combine(dir, copy.Uid + ".scp")));
+				ProjectInfo loaded = new ProjectInfo("copy.ini", false);
+				Assert.Equal("Copy", loaded.Name);
+				Assert.Equal("app.exe", loaded.AppExeName);
+			} finally {
+				Environment.CurrentDirectory = workingFolder;
+			}
+		}
+
+		[Fact]
+		public void PasswordsOfAnEarlierDesFileStayReadable()
+		{
+			string file = Path.Combine(TestPages.NewFolder(), "earlier.scp");
+			File.WriteAllText(file, "[Save.FileFormatSettings.PDF]\r\nOpenEncryptPassword=FHvH1SYC6KQ=\r\nSecureKeyMethod=0\r\nPrivilegesEncryptPassword=PnMmXr8g5d0=\r\n");
+			FileFormatSetting setting = new FileFormatSetting(file, "Save");
+			Assert.Equal("opener", setting.GetData(SaveFormat.PDF, "OpenEncryptPassword", null));
+
+			setting.SetData(SaveFormat.PDF, "OpenEncryptPassword", "new");
+			setting.Save(file, "Save");
+			FileFormatSetting reloaded = new FileFormatSetting(file, "Save");
+			Assert.Equal("new", reloaded.GetData(SaveFormat.PDF, "OpenEncryptPassword", null));
+			Assert.Equal("owner", reloaded.GetData(SaveFormat.PDF, "PrivilegesEncryptPassword", null));
+			Assert.DoesNotContain("PnMmXr8g5d0=", File.ReadAllText(file));
+			Assert.DoesNotContain("SecureKeyMethod=0", File.ReadAllText(file));
 		}
 
 		[Fact]
@@ -180,6 +228,12 @@ namespace DocumentCaptureCore.Tests
 			Assert.False(ocr.DetectAllArea);
 			Assert.Equal(OcrLanguage.LNG_1BYTE_EN, ocr.Language);
 
+			// An empty root key saves and loads the bare section.
+			new BarcodeSetting() { TargetType = BarcodeType.QR }.Save(file);
+			new OcrSetting() { Language = OcrLanguage.LNG_1BYTE_FR }.Save(file);
+			Assert.Equal(BarcodeType.QR, new BarcodeSetting(file, string.Empty).TargetType);
+			Assert.Equal(OcrLanguage.LNG_1BYTE_FR, new OcrSetting(file, string.Empty).Language);
+
 			CounterCharacterNamingItem counter = new CounterCharacterNamingItem(3, 1);
 			counter.Counter = 1000;
 			Assert.Equal("001", counter.ToString());
@@ -265,11 +319,13 @@ namespace DocumentCaptureCore.Tests
 			Assert.Equal(BlankPageDetectionLevel.Low, MivolixScanProfile.GetBlankPageSkipLevel(doc));
 			Assert.Equal(version == 100 ? 1 : -1, doc.GetValueAsInt("ScanSettings", "TextEnhancement", -1));
 			Assert.Equal(imageOption, doc.GetValueAsInt("ScanSettings", "ImageOption", 0));
+			Assert.True(MivolixScanProfile.CreateFromIniDocument(doc).TextEnhancement);
 
 			MivolixScanProfile.UpdateCustomDataBlankPageSkip(doc, false);
 			MivolixScanProfile.UpdateTextEnhancement(doc, false);
 			Assert.Equal(BlankPageDetectionLevel.Off, MivolixScanProfile.GetBlankPageSkipLevel(doc));
 			Assert.Equal(0, doc.GetValueAsInt("ScanSettings", "ImageOption", 0));
+			Assert.False(MivolixScanProfile.CreateFromIniDocument(doc).TextEnhancement);
 		}
 
 		[Fact]

@@ -33,12 +33,12 @@ namespace DocumentCaptureCore.Tests
 			});
 		}
 
-		public static string Barcode(string folder, string name, string value, BarcodeFormat format = BarcodeFormat.CODE_128)
+		public static string Barcode(string folder, string name, string value, BarcodeFormat format = BarcodeFormat.CODE_128, int top = 60)
 		{
 			BarcodeWriter writer = new BarcodeWriter() { Format = format, Options = new EncodingOptions() { Width = 400, Height = format == BarcodeFormat.QR_CODE ? 400 : 160, Margin = 10 } };
 			return Draw(folder, name, g => {
 				using (Bitmap code = writer.Write(value)) {
-					g.DrawImage(code, 60, 60, code.Width, code.Height);
+					g.DrawImage(code, 60, top, code.Width, code.Height);
 				}
 			});
 		}

@@ -61,7 +61,17 @@ public sealed class MivolixScanProfile
 		setting.Resolution = doc.GetValueAsInt(ScanSettingsKey, "Resolution", 200);
 		// Only 200, 300 and 600 map to a preset index; any other resolution is Custom.
 		setting.ResolutionIndex = GetResolutionIndex(setting.Resolution);
-		setting.TextEnhancement = doc.GetValueAsInt(ScanSettingsKey, "TextEnhancement", 0) > 0;
+		// Profiles newer than version 100 keep text enhancement in the image option keys that
+		// UpdateTextEnhancement writes; older ones have a plain on/off key.
+		if (version > 100)
+		{
+			setting.TextEnhancement = doc.GetValueAsInt(ScanSettingsKey, "ImageOption", 0) == 1
+				&& doc.GetValueAsInt(ScanSettingsKey, "ImageOptionSetting", 0) == 0;
+		}
+		else
+		{
+			setting.TextEnhancement = doc.GetValueAsInt(ScanSettingsKey, "TextEnhancement", 0) > 0;
+		}
 
 		setting.Unsharpmask = doc.GetValueAsInt(ScanSettingsKey, "UnsharpMask", 0) > 0;
 		setting.Descreening = doc.GetValueAsInt(ScanSettingsKey, "MoireRemoval", 0) > 0;

@@ -128,19 +128,19 @@ namespace DocumentCaptureCore.Tests
 		}
 
 		[Fact]
-		public void BarcodeInTheDefaultAreaNamesTheFile()
+		public void TextInTheDefaultAreaNamesTheFile()
 		{
 			string pages = TestPages.NewFolder();
-			TestPages.Barcode(pages, "page1", "LOW-1", BarcodeFormat.CODE_128, 800);
+			TestPages.Text(pages, "page1", "LOWER 7", 800);
 			string saved = TestPages.NewFolder();
 			ProjectInfo job = TestJobs.NewJob(saved, SaveFormat.JPEG);
-			BarcodeCharacterNamingItem barcode = new BarcodeCharacterNamingItem();
-			barcode.BarcodeSettings.DetectAllArea = false;
+			OcrCharacterNamingItem ocr = new OcrCharacterNamingItem();
+			ocr.OcrSettings.TargetCharacter = OcrTargetCharacter.CapitalAlphabet | OcrTargetCharacter.Numeric;
 			job.ScanProfile.SaveSettings.FileNamingScheme = new FileNamingScheme();
-			job.ScanProfile.SaveSettings.FileNamingScheme.Add(barcode);
+			job.ScanProfile.SaveSettings.FileNamingScheme.Add(ocr);
 
 			Assert.Equal(ProjectResultCode.Success, TestJobs.Run(job, pages));
-			Assert.Equal(new[] { "LOW-1.jpg" }, TestJobs.Files(saved));
+			Assert.Equal(new[] { "LOWER 7.jpg" }, TestJobs.Files(saved));
 		}
 
 		[Fact]

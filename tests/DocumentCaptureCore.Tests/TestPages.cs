@@ -24,21 +24,21 @@ namespace DocumentCaptureCore.Tests
 			return folder;
 		}
 
-		public static string Text(string folder, string name, string text)
+		public static string Text(string folder, string name, string text, int top = 60)
 		{
 			return Draw(folder, name, g => {
 				using (Font font = new Font("DejaVu Sans", 48, GraphicsUnit.Pixel)) {
-					g.DrawString(text, font, Brushes.Black, 60, 60);
+					g.DrawString(text, font, Brushes.Black, 60, top);
 				}
 			});
 		}
 
-		public static string Barcode(string folder, string name, string value, BarcodeFormat format = BarcodeFormat.CODE_128, int top = 60)
+		public static string Barcode(string folder, string name, string value, BarcodeFormat format = BarcodeFormat.CODE_128)
 		{
 			BarcodeWriter writer = new BarcodeWriter() { Format = format, Options = new EncodingOptions() { Width = 400, Height = format == BarcodeFormat.QR_CODE ? 400 : 160, Margin = 10 } };
 			return Draw(folder, name, g => {
 				using (Bitmap code = writer.Write(value)) {
-					g.DrawImage(code, 60, top, code.Width, code.Height);
+					g.DrawImage(code, 60, 60, code.Width, code.Height);
 				}
 			});
 		}

@@ -15,7 +15,7 @@ namespace DocumentCapture
     public class ActionStore
     {
         private const string ActionTableFile = "actionTable.ini";
-        private const string FileExtention = ".xml";
+        private const string FileExtension = ".xml";
 
         /// <summary>
         /// Keyed by TypeId; two managers with the same TypeId make Add throw during construction.
@@ -51,14 +51,14 @@ namespace DocumentCapture
         private void InitializeActionFactory(string[] factorySettingFiles)
         {
             // 空リストに対応するManager
-            ActionManager n = new NullActionManager();
+            ActionManager nullManager = new NullActionManager();
             // OpenFolderアクションのためのマネージャー
-            ActionManager o = new OpenFolderActionManager();
+            ActionManager openFolderManager = new OpenFolderActionManager();
 
             // The built-in managers come first, so a setting file that reuses the empty TypeId or
             // the OpenFolder TypeId fails with a duplicate-key exception.
-            actionManagerList.Add(n.TypeId, n);
-            actionManagerList.Add(o.TypeId,o);
+            actionManagerList.Add(nullManager.TypeId, nullManager);
+            actionManagerList.Add(openFolderManager.TypeId,openFolderManager);
 
             // AF情報ファイルはActionManagerで保管
             foreach (string actionFile in factorySettingFiles)
@@ -213,7 +213,7 @@ namespace DocumentCapture
             if (!string.IsNullOrEmpty(Location))
             {
                 if (actionManagerList.ContainsKey(typeId))
-                    return actionManagerList[typeId].CreateAction(Path.Combine(Location, actionUid + FileExtention));
+                    return actionManagerList[typeId].CreateAction(Path.Combine(Location, actionUid + FileExtension));
             }
             else
             {
@@ -263,7 +263,7 @@ namespace DocumentCapture
                 newActions[number] = new ActionProject(action);
                 // With an empty Location the file lands in the current directory, but Save below
                 // then throws.
-                string actionFile = Path.Combine(Location, action.Id + FileExtention);
+                string actionFile = Path.Combine(Location, action.Id + FileExtension);
                 action.Save(actionFile);
                 ++number;
             }
@@ -283,7 +283,7 @@ namespace DocumentCapture
         {
             foreach (ActionProject project in targetManager.Actions)
             {
-                string fileName = Path.Combine(Location, project.Uid + FileExtention);
+                string fileName = Path.Combine(Location, project.Uid + FileExtension);
                 if (File.Exists(fileName))
                 {
                     // Failures to delete are ignored, so a locked file stays and may later be
@@ -416,10 +416,7 @@ namespace DocumentCapture
         /// </summary>
         private class NullActionManager : ActionManager
         {
-            /// <summary>
-            /// Despite its name this is the empty TypeId of the "take no action" manager.
-            /// </summary>
-            private static readonly Guid OpenFolderActionTypeId = Guid.Empty;
+            private static readonly Guid NullActionTypeId = Guid.Empty;
 
             #region NullAction
             /// <summary>
@@ -495,13 +492,13 @@ namespace DocumentCapture
                 /// </summary>
                 public Guid TypeId
                 {
-                    get { return OpenFolderActionTypeId; }
+                    get { return NullActionTypeId; }
                 }
             }
             #endregion /* NullAction */
 
             public NullActionManager()
-                : base(OpenFolderActionTypeId, DocumentCaptureCore.Properties.Resources.Label_TakeNoAction)
+                : base(NullActionTypeId, DocumentCaptureCore.Properties.Resources.Label_TakeNoAction)
             {
                 // The lowest hint, so this entry sorts first in the list.
                 OrderHint = -99;

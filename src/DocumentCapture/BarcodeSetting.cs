@@ -106,11 +106,11 @@ namespace DocumentCapture
 			// The area is cleared first, so it is never left holding a previous value while the
 			// four coordinates are read.
 			this.TargetArea = RectangleF.Empty;
-			var X = (float) document.GetValueAsDouble(sectionName, "TargetArea.X", 0.0);
-			var Y = (float) document.GetValueAsDouble(sectionName, "TargetArea.Y", 0.0);
+			var x = (float) document.GetValueAsDouble(sectionName, "TargetArea.X", 0.0);
+			var y = (float) document.GetValueAsDouble(sectionName, "TargetArea.Y", 0.0);
 			var width = (float) document.GetValueAsDouble(sectionName, "TargetArea.Width", 0.0);
 			var height = (float) document.GetValueAsDouble(sectionName, "TargetArea.Height", 0.0);
-			this.TargetArea = new RectangleF(X, Y, width, height);
+			this.TargetArea = new RectangleF(x, y, width, height);
 			// A value in the file is used as is, without the 30..1024 clamp applied to
 			// Defaults.ini.
 			this.MaxTextLength = document.GetValueAsInt(sectionName, "MaxTextLength", DefaultManager.BarcodeMaxLength);

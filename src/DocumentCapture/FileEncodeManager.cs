@@ -395,7 +395,7 @@ namespace DocumentCapture
 			}
 		}
 
-		private static void UpdateNamingScheme(FileNameGenerator fgn, bool updateConter)
+		private static void UpdateNamingScheme(FileNameGenerator fgn, bool updateCounter)
 		{
 			for (int i = 0; i < fgn.NamingScheme.Count; i++)
 			{
@@ -408,7 +408,7 @@ namespace DocumentCapture
 				{
 					((OcrCharacterNamingItem)item).SetText(string.Empty);
 				}
-				if (updateConter && item.IsDirectory && item is FixedStringCharacterNamingItem)
+				if (updateCounter && item.IsDirectory && item is FixedStringCharacterNamingItem)
 				{
 					FixedStringCharacterNamingItem itemElement = (FixedStringCharacterNamingItem)item;
 					for (int itemIndex = 0; itemIndex < itemElement.Count; itemIndex++)
@@ -724,12 +724,12 @@ namespace DocumentCapture
 					if (counter != null)
 					{
 						// The counter is set to its all-nines value, for example 999 for 3 digits.
-						// The clashing name then carries a suffix through FineNewOverflowName.
+						// The clashing name then carries a suffix through FindNewOverflowName.
 						counter.Counter = (int)Math.Pow(10, counter.NumberOfDigit) - 1;
 					}
 					try
 					{
-						name = FineNewOverflowName(extension, name);
+						name = FindNewOverflowName(extension, name);
 					}
 					catch (Exception)
 					{
@@ -769,7 +769,7 @@ namespace DocumentCapture
 				return name;
 			}
 
-			private string FineNewOverflowName(string extenstion, string name)
+			private string FindNewOverflowName(string extension, string name)
 			{
 				// Suffix counter appended as "_" plus 4 digits, starting at 1. It throws once the
 				// tries reach its Max, and the caller then returns an empty name.
@@ -782,7 +782,7 @@ namespace DocumentCapture
 				tempNamingScheme.Add(originalCounter);
 				name = tempNamingScheme.ToString();
 
-				string checkFile = Path.Combine(this.BaseDirectory, name) + extenstion;
+				string checkFile = Path.Combine(this.BaseDirectory, name) + extension;
 				int num = 0;
 				while (File.Exists(checkFile))
 				{
@@ -793,13 +793,13 @@ namespace DocumentCapture
 					}
 					originalCounter.Counter++;
 					name = tempNamingScheme.ToString();
-					checkFile = this.BaseDirectory + Path.DirectorySeparatorChar + name + extenstion;
+					checkFile = this.BaseDirectory + Path.DirectorySeparatorChar + name + extension;
 				}
 
 				return name;
 			}
 
-			private bool FindNewFileNameWithCounter(string extenstion, CounterCharacterNamingItem counter, ref string name)
+			private bool FindNewFileNameWithCounter(string extension, CounterCharacterNamingItem counter, ref string name)
 			{
 				var isExceedsMax = false;
 
@@ -817,7 +817,7 @@ namespace DocumentCapture
 				}
 
 				name = this.NamingScheme.ToString();
-				string loopCheckFile = Path.Combine(this.BaseDirectory, name) + extenstion;
+				string loopCheckFile = Path.Combine(this.BaseDirectory, name) + extension;
 				int num = 0;
 				while (File.Exists(loopCheckFile))
 				{
@@ -833,7 +833,7 @@ namespace DocumentCapture
 
 					counter.Counter++;
 					name = this.NamingScheme.ToString();
-					loopCheckFile = this.BaseDirectory + Path.DirectorySeparatorChar + name + extenstion;
+					loopCheckFile = this.BaseDirectory + Path.DirectorySeparatorChar + name + extension;
 				}
 
 				if (!isExceedsMax)

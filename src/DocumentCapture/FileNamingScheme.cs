@@ -70,7 +70,7 @@ namespace DocumentCapture
 			foreach (INamingSchemeItem item in items) {
 				// Each item's text is escaped on its own, so an item can never add a path
 				// separator; only IsDirectory items add one.
-				string name = PathUtility.CreateEscasedFileName(item.ToString());
+				string name = PathUtility.CreateEscapedFileName(item.ToString());
 				// An underscore is added only after a date item that is not a folder; for example
 				// date then "img" gives "20240101_img".
 				if (null != prevItem && false == prevItem.IsDirectory &&

@@ -156,25 +156,25 @@ namespace DocumentCapture
 		/// 空Separation情報の書き出し
 		/// </summary>
 		/// <param name="file">profile file</param>
-		/// <param name="parentSetction">parent section</param>
-		internal void Save (string @file, string parentSetction)
+		/// <param name="parentSection">parent section</param>
+		internal void Save (string file, string parentSection)
 		{
 			IniDocument doc = new IniDocument ();
-			doc.Load (@file);
-			string section = parentSetction + "." + SaveKey;
+			doc.Load (file);
+			string section = parentSection + "." + SaveKey;
 			doc.SetValueAsInt (section, "UseJobSeparation", UseJobSeparation ? 1 : 0);
 			doc.SetValueAsInt (section, "DeleteSeparatorPage", DeleteSeparatorPage ? 1 : 0);
 			doc.SetValueAsInt (section, "DeleteBacksideOfSeparator", DeleteBacksideOfSeparator ? 1 : 0);
 			doc.SetValueAsInt (section, "ItemCount", items.Count);
-			doc.Save (@file);
+			doc.Save (file);
 
 			for (int i = 0 ; i < items.Count ; i++) {
-				section = parentSetction + "." + SaveKey + ".Item" + i.ToString (CultureInfo.InvariantCulture);
+				section = parentSection + "." + SaveKey + ".Item" + i.ToString (CultureInfo.InvariantCulture);
 				IImageFilterSetting filter = items [i];
-				filter.Save (@file, section);
-				doc.Load (@file);
+				filter.Save (file, section);
+				doc.Load (file);
 				doc.SetValueAsString (section, "TypeId", filter.TypeId.ToString ());
-				doc.Save (@file);
+				doc.Save (file);
 			}
 		}
 

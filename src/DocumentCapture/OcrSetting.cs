@@ -121,11 +121,11 @@ namespace DocumentCapture
 			this.FontType = (OcrFontType) document.GetValueAsInt(sectionName, "FontType", 0);
 			this.ShowConfirmationDialog = document.GetValueAsInt(sectionName, "ShowConfirmationDialog", 0) != 0;
 			this.TargetArea = RectangleF.Empty;
-			var X = (float) document.GetValueAsDouble(sectionName, "TargetArea.X", 0.0);
-			var Y = (float) document.GetValueAsDouble(sectionName, "TargetArea.Y", 0.0);
+			var x = (float) document.GetValueAsDouble(sectionName, "TargetArea.X", 0.0);
+			var y = (float) document.GetValueAsDouble(sectionName, "TargetArea.Y", 0.0);
 			var width = (float) document.GetValueAsDouble(sectionName, "TargetArea.Width", 0.0);
 			var height = (float) document.GetValueAsDouble(sectionName, "TargetArea.Height", 0.0);
-			this.TargetArea = new RectangleF(X, Y, width, height);
+			this.TargetArea = new RectangleF(x, y, width, height);
 			// A value in the file is used as is, without the 30..1024 clamp applied to
 			// Defaults.ini.
 			this.MaxTextLength = document.GetValueAsInt(sectionName, "MaxTextLength", DefaultManager.OcrMaxLength);

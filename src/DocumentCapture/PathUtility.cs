@@ -14,7 +14,7 @@ namespace DocumentCapture
 		/// </summary>
 		/// <param name="name">元のファイル名</param>
 		/// <returns>置き換え後のファイル名</returns>
-		public static string CreateEscasedFileName(string name)
+		public static string CreateEscapedFileName(string name)
 		{
 			// Each invalid character becomes '_'; for example "a/b:c" becomes "a_b_c" on Windows.
 			// Path separators are included, so the result is always a single name.

@@ -25,7 +25,7 @@ namespace DocumentCapture
 		{
 			// Until a caller assigns another factory, writers come from the nested default that
 			// builds a whole Bitmap in memory.
-			this.Factory = new DummyFactory();
+			this.Factory = new BitmapWriterFactory();
 		}
 		
 		/// <summary>
@@ -48,7 +48,7 @@ namespace DocumentCapture
 		/// Default factory: each writer keeps the whole image in memory and only writes the PNG
 		/// file when it is disposed.
 		/// </summary>
-		class DummyFactory : IImageWriterFactory
+		class BitmapWriterFactory : IImageWriterFactory
 		{
 			#region IImageWriterFactory implementation
 

@@ -204,11 +204,11 @@ namespace DocumentCapture
 				string valueName = string.Empty;
 				// AppRegKey may be "key,valueName"; without exactly one comma the whole string is
 				// the key and the default value is read.
-				string[] Keymeids = AppRegKey.Split(',');
-				if( Keymeids.Length==2 )
+				string[] keyParts = AppRegKey.Split(',');
+				if( keyParts.Length==2 )
 				{
-					subKeyName = Keymeids[0];
-					valueName = Keymeids[1];
+					subKeyName = keyParts[0];
+					valueName = keyParts[1];
 				}
 				// Any value that is not an existing file path, including an empty or missing one,
 				// makes the action invalid.

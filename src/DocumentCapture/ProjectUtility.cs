@@ -242,7 +242,7 @@ namespace DocumentCapture
         }
 
         #region Environment variables
-        private static string ReplacePathWithEnvironmentVariable(string path, Environment.SpecialFolder specialFolder, string environmentaValiable)
+        private static string ReplacePathWithEnvironmentVariable(string path, Environment.SpecialFolder specialFolder, string environmentVariable)
         {
             if (string.IsNullOrEmpty(path))
             {
@@ -257,7 +257,7 @@ namespace DocumentCapture
 
             if (path.StartsWith(folder, StringComparison.OrdinalIgnoreCase))
             {
-                path = path.Replace(folder, environmentaValiable);
+                path = path.Replace(folder, environmentVariable);
             }
             return path;
         }

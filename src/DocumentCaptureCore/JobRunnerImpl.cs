@@ -39,21 +39,21 @@ namespace DocumentCaptureCore
 
 		[SecurityPermission(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.UnmanagedCode)]
 		public static ProjectResultCode RunProject(IntPtr parentWindowHandle, DeviceInfo device, ProjectInfo projectInfo, IProjectProgressCallback progressCallback, FileNameRequiredDelegate fileNameRequiredDelegate, bool isSilent) {
-            List<string> scanedImages = null;
+            List<string> scannedImages = null;
 			string saveProjectFile=string.Empty;
 			BlankPageDetectionLevel blankPageDetectionLevel = UpdateScannerBlankPageSkip(projectInfo);
 			saveProjectFile = Path.GetTempFileName();
 			projectInfo.Save(saveProjectFile);
 			try {
 				ScanResult scanResult;
-				scanedImages = DeviceRunner.DoScan(parentWindowHandle, device.DriverInfo.Name, projectInfo.ScanSettingFile, false, projectInfo.ScanProfile.ShowConfirmation, isSilent,out scanResult);
+				scannedImages = DeviceRunner.DoScan(parentWindowHandle, device.DriverInfo.Name, projectInfo.ScanSettingFile, false, projectInfo.ScanProfile.ShowConfirmation, isSilent,out scanResult);
 				if(scanResult == ScanResult.Busy) {
 					return ProjectResultCode.ErrorScannerBusy;
 				}
 			} finally {
 				projectInfo.DeleteProjectFile();
 			}
-			if(scanedImages == null || scanedImages.Count == 0) {
+			if(scannedImages == null || scannedImages.Count == 0) {
 				return ProjectResultCode.ErrorNoDocument;
             }
 
@@ -76,18 +76,18 @@ namespace DocumentCaptureCore
 
 			ProjectResultCode resultCode = ProjectResultCode.Success;
 			if(projectInfo.ScanProfile.IsMultiStream) {
-                List<string> scanedImages1 = new List<string>();
-                List<string> scanedImages2 = new List<string>();
-				for(int i = 0; i < scanedImages.Count; i++) {
+                List<string> scannedImages1 = new List<string>();
+                List<string> scannedImages2 = new List<string>();
+				for(int i = 0; i < scannedImages.Count; i++) {
 					if(i % 2 == 0) {
-						scanedImages1.Add(scanedImages[i]);
+						scannedImages1.Add(scannedImages[i]);
 					} else {
-						scanedImages2.Add(scanedImages[i]);
+						scannedImages2.Add(scannedImages[i]);
 					}
 				}
 
-                using (InnerImageDB imageDb1 = new InnerImageDB(scanedImages1),
-				                    imageDb2 = new InnerImageDB(scanedImages2)) {
+                using (InnerImageDB imageDb1 = new InnerImageDB(scannedImages1),
+				                    imageDb2 = new InnerImageDB(scannedImages2)) {
 					if( IsDuplex(projectInfo.ScanProfile) ) {
 							SetDuplexBackside(imageDb1);
 							SetDuplexBackside(imageDb2);
@@ -104,7 +104,7 @@ namespace DocumentCaptureCore
                                                                      imageDb2));
 				}
 			} else {
-				using (InnerImageDB imageDb=new InnerImageDB(scanedImages)) {
+				using (InnerImageDB imageDb=new InnerImageDB(scannedImages)) {
 					if( IsDuplex(projectInfo.ScanProfile) ) {
 							SetDuplexBackside(imageDb);
 					}

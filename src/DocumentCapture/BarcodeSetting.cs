@@ -103,9 +103,6 @@ namespace DocumentCapture
 			// constructor sets.
 			this.TargetType = (BarcodeType) document.GetValueAsInt(sectionName, "TargetType", 0);
 			this.ShowConfirmationDialog = document.GetValueAsInt(sectionName, "ShowConfirmationDialog", 0) != 0;
-			// The area is cleared first, so it is never left holding a previous value while the
-			// four coordinates are read.
-			this.TargetArea = RectangleF.Empty;
 			var x = (float) document.GetValueAsDouble(sectionName, "TargetArea.X", 0.0);
 			var y = (float) document.GetValueAsDouble(sectionName, "TargetArea.Y", 0.0);
 			var width = (float) document.GetValueAsDouble(sectionName, "TargetArea.Width", 0.0);

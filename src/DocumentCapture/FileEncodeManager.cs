@@ -4,7 +4,6 @@ namespace DocumentCapture
 	using Mivolix.Imaging.IO;
 	using System;
 	using System.Collections.Generic;
-	using System.Diagnostics;
 	using System.Globalization;
 	using System.IO;
 	using System.Reflection;
@@ -334,15 +333,9 @@ namespace DocumentCapture
 
 		private void DoSave(IFileEncoder2 encoder, FileNameGenerator fgn, int fileIndex)
 		{
-			var sw = new Stopwatch();
-
 			PrepareTime(fgn);
 
-			sw.Start();
-
 			encoder.Save(fgn, this);
-
-			sw.Stop();
 
 			// Directory counters advance only when the file had at least one page that was not
 			// skipped. The check must come before pageCount is reset in SavePages.
@@ -486,16 +479,7 @@ namespace DocumentCapture
 
 		private IFileEncoder2 CreatePngEncoder()
 		{
-			IImageWriterFactory factory = null;
-
-			// The local was just set to null, so the PNG factory always comes from
-			// PngFactoryManager.
-			if (factory == null)
-			{
-				factory = PngFactoryManager.Instance.Factory;
-			}
-
-			var encoder = new DocumentCaptureCore.PngEncoder(factory);
+			var encoder = new DocumentCaptureCore.PngEncoder(PngFactoryManager.Instance.Factory);
 			encoder.ProgressChanged += encoder_ProgressChanged;
 			return encoder;
 		}

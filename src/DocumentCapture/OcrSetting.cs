@@ -120,7 +120,6 @@ namespace DocumentCapture
 			this.TargetCharacter = (OcrTargetCharacter) document.GetValueAsInt(sectionName, "TargetCharacter", 0);
 			this.FontType = (OcrFontType) document.GetValueAsInt(sectionName, "FontType", 0);
 			this.ShowConfirmationDialog = document.GetValueAsInt(sectionName, "ShowConfirmationDialog", 0) != 0;
-			this.TargetArea = RectangleF.Empty;
 			var x = (float) document.GetValueAsDouble(sectionName, "TargetArea.X", 0.0);
 			var y = (float) document.GetValueAsDouble(sectionName, "TargetArea.Y", 0.0);
 			var width = (float) document.GetValueAsDouble(sectionName, "TargetArea.Width", 0.0);

@@ -23,8 +23,7 @@ namespace DocumentCapture
 			foreach (char invalidChar in invalidChars) {
 				sb.Replace(invalidChar, '_');
 			}
-			name = sb.ToString();
-			return name;
+			return sb.ToString();
 		}
 	}
 }

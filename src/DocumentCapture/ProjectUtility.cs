@@ -29,9 +29,7 @@ namespace DocumentCapture
 
         public static string CreateHexString(int value)
         {
-            string strOut = string.Empty;
-            strOut = value.ToString("X4", CultureInfo.InvariantCulture);
-            return "0x" + strOut;
+            return "0x" + value.ToString("X4", CultureInfo.InvariantCulture);
         }
 
         private static int tempCounter;
@@ -161,7 +159,7 @@ namespace DocumentCapture
             }
         }
 
-        private const float Epsilon = (float)0.1;
+        private const float Epsilon = 0.1f;
         /// <summary>
         /// Check whether the scan area szArea is almost equal or greater than the paper area paperArea.
         /// </summary>

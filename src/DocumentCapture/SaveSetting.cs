@@ -453,10 +453,9 @@ namespace DocumentCapture
             IniDocument doc = new IniDocument();
             doc.Load(fileName);
 
-            string categoryName = sectionName;
-            Format = (SaveFormat)doc.GetValueAsInt(categoryName, "FileFormat", (int)SaveFormat.JPEG);
-            TargetFolderIndex = (TargetFolderIndex)doc.GetValueAsInt(categoryName, "TargetFolderIndex", (int)TargetFolderIndex.Documents);
-            TargetFolder = doc.GetValueAsString(categoryName, "TargetFolder", string.Empty);
+            Format = (SaveFormat)doc.GetValueAsInt(sectionName, "FileFormat", (int)SaveFormat.JPEG);
+            TargetFolderIndex = (TargetFolderIndex)doc.GetValueAsInt(sectionName, "TargetFolderIndex", (int)TargetFolderIndex.Documents);
+            TargetFolder = doc.GetValueAsString(sectionName, "TargetFolder", string.Empty);
 
             FileNamingScheme = new FileNamingScheme();
             FileNamingScheme.Load(fileName, sectionName);

@@ -5,7 +5,6 @@ using Mivolix.Imaging.IO;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -40,9 +39,8 @@ namespace DocumentCaptureCore
 		[SecurityPermission(SecurityAction.LinkDemand, Flags = SecurityPermissionFlag.UnmanagedCode)]
 		public static ProjectResultCode RunProject(IntPtr parentWindowHandle, DeviceInfo device, ProjectInfo projectInfo, IProjectProgressCallback progressCallback, FileNameRequiredDelegate fileNameRequiredDelegate, bool isSilent) {
             List<string> scannedImages = null;
-			string saveProjectFile=string.Empty;
 			BlankPageDetectionLevel blankPageDetectionLevel = UpdateScannerBlankPageSkip(projectInfo);
-			saveProjectFile = Path.GetTempFileName();
+			string saveProjectFile = Path.GetTempFileName();
 			projectInfo.Save(saveProjectFile);
 			try {
 				ScanResult scanResult;
@@ -349,8 +347,6 @@ namespace DocumentCaptureCore
 		}
 		
 		static void DoAction(DeviceInfo device, ProjectInfo pi, ProgressChangedEventHandler actionProgressHandler,List<TargetFileInfo> targets) {
-			Stopwatch sw=new Stopwatch();
-			sw.Start();
 			ActionStore actionStore=new ActionStore(Directory.GetFiles(SpecialPath.ActionExtensionsDir, "*.adi"));
 			string deviceDir = Path.Combine(SpecialPath.GetDeviceDirectory(device), "actions");
 			actionStore.Location = deviceDir;
@@ -362,7 +358,6 @@ namespace DocumentCaptureCore
 				if(a == null) {
 					throw new ActionException(Resources.Message_UnknownError);
 				}
-				sw.Stop();
 
 				if(a != null) {
 					SetupActionParameter(pi, a);
@@ -406,8 +401,6 @@ namespace DocumentCaptureCore
 		}
 
 		public static void RunAction(string actionDir, ActionProject actionProject, IFileInfo[] targets, ProgressChangedEventHandler actionProgressChanged) {
-			Stopwatch sw=new Stopwatch();
-			sw.Start();
 			ActionStore actionStore=new ActionStore(Directory.GetFiles(SpecialPath.ActionExtensionsDir, "*.adi"));
 			actionStore.Location = actionDir;
 
@@ -418,7 +411,6 @@ namespace DocumentCaptureCore
 				if(a == null) {
 					throw new ActionException(Resources.Message_UnknownError);
 				}
-				sw.Stop();
 
 				if(a != null) {
 					foreach(IFileInfo target in targets) {
@@ -459,7 +451,7 @@ namespace DocumentCaptureCore
 					using(IImageWriter writer=writerFactory.CreateFileWriter(name, reader.Width, reader.Height, reader.PixelFormat,
 						reader.HorizontalResolution, reader.VerticalResolution, reader.Palette)) {
 						reader.SeekToBegin();
-						byte[] line=new byte[(int)reader.Width * 4];		// RGBA
+						byte[] line=new byte[reader.Width * 4];		// RGBA
 						for(int j = 0, n = reader.Height; j < n; j++) {
 							reader.ReadLine(line);
 							writer.WriteLine(line);

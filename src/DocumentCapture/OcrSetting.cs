@@ -96,7 +96,7 @@ namespace DocumentCapture
 		public void Load(String fileName, String rootKey)
 		{
 			// Builds "root.OCRSetting", or "OCRSetting" for an empty root key, the same name Save writes.
-			LoadWithKey(fileName, String.IsNullOrEmpty(rootKey) ? KeyName : rootKey + ".OCRSetting");
+			LoadWithKey(fileName, String.IsNullOrEmpty(rootKey) ? KeyName : rootKey + "." + KeyName);
 		}
 		
 		private void LoadWithKey(String fileName, String saveKey)
@@ -128,8 +128,8 @@ namespace DocumentCapture
 			// A value in the file is used as is, without the 30..1024 clamp applied to
 			// Defaults.ini.
 			this.MaxTextLength = document.GetValueAsInt(sectionName, "MaxTextLength", DefaultManager.OcrMaxLength);
-			// A missing Language key falls back to 256, while a missing OcrMode falls back to 0.
-			this.Language = (OcrLanguage) document.GetValueAsInt(sectionName, "Language", 256);
+			// A missing Language key falls back to English, while a missing OcrMode falls back to 0.
+			this.Language = (OcrLanguage) document.GetValueAsInt(sectionName, "Language", (int) OcrLanguage.LNG_1BYTE_EN);
 			this.OcrMode = (OcrMode) document.GetValueAsInt(sectionName, "OcrMode", 0);
 		}
 		
@@ -214,7 +214,7 @@ namespace DocumentCapture
 			// An empty root key writes the bare "OCRSetting" section, the same one the
 			// single-argument constructor reads.
 			if (false == String.IsNullOrEmpty(rootKey)) {
-				sectionName = rootKey + ".OCRSetting";
+				sectionName = rootKey + "." + KeyName;
 			}
 			Save(document, sectionName);
 			

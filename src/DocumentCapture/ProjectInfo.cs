@@ -49,7 +49,7 @@ namespace DocumentCapture
 			ScanProfile.DocumentSource = DocumentSource.Auto;
 			ScanProfile.PaperSize = PaperSize.AutoDetect;
 			ScanProfile.ImageType = ImageType.Auto;
-            ProjectTypeMask = 3;
+            ProjectTypeMask = (int) ProjectType.ScanAndAction;
 		}
 
 		public ProjectInfo (ProjectInfo pi)
@@ -229,7 +229,7 @@ namespace DocumentCapture
 				Predefined = true,
 				Id = NullId,
 				Uid = Guid.Empty,
-                ProjectTypeMask = 1
+                ProjectTypeMask = (int) ProjectType.ScanOnly
 			};
 		}
 

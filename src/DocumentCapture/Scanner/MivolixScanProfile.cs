@@ -170,9 +170,9 @@ public sealed class MivolixScanProfile
 	public static void UpdateCustomData(IniDocument iniDocument, PaperSize paperSize, ScannerCapability capability)
 	{
 		int sizePresetIndex = iniDocument.GetValueAsInt(ScanSettingsKey, "SizePresetIndex", 0);
-		// With no capability, a profile already on Auto or HWAuto (0 or 100) and a requested
-		// AutoDetect is left untouched.
-		if (capability != null || (sizePresetIndex != 0 && sizePresetIndex != 100) || paperSize != PaperSize.AutoDetect)
+		// With no capability, a profile already on Auto or HWAuto and a requested AutoDetect is
+		// left untouched.
+		if (capability != null || (sizePresetIndex != (int)MivolixScanPaperSize.Auto && sizePresetIndex != (int)MivolixScanPaperSize.HWAuto) || paperSize != PaperSize.AutoDetect)
 		{
 			// UserDefined sizes are never written, so custom width and height stay as they are.
 			if (paperSize != PaperSize.UserDefined)
@@ -348,8 +348,8 @@ public sealed class MivolixScanProfile
 		{
 			document.SetValueAsInt(ScanSettingsKey, "PageLayout", 1);
 
-			// A missing preset defaults to 1 (A3), so such a profile becomes 101.
-			switch((MivolixScanPaperSize)document.GetValueAsInt(ScanSettingsKey, "SizePresetIndex", 1))
+			// A missing preset defaults to A3, so such a profile becomes 101.
+			switch((MivolixScanPaperSize)document.GetValueAsInt(ScanSettingsKey, "SizePresetIndex", (int)MivolixScanPaperSize.A3))
 			{
 				case MivolixScanPaperSize.Letter:
 				case MivolixScanPaperSize.Legal:
@@ -361,7 +361,7 @@ public sealed class MivolixScanProfile
 				case MivolixScanPaperSize.A5:
 				case MivolixScanPaperSize.A6:
 				case MivolixScanPaperSize.A8:
-					document.SetValueAsInt(ScanSettingsKey, "SizePresetIndex", 100 + document.GetValueAsInt(ScanSettingsKey, "SizePresetIndex", 1));
+					document.SetValueAsInt(ScanSettingsKey, "SizePresetIndex", 100 + document.GetValueAsInt(ScanSettingsKey, "SizePresetIndex", (int)MivolixScanPaperSize.A3));
 					break;
 				case MivolixScanPaperSize.Japanese_Post_Card:
 					document.SetValueAsInt(ScanSettingsKey, "SizePresetIndex", 132);

@@ -350,9 +350,9 @@ namespace DocumentCapture
             }
             else
             {
-                // Other sizes are offered when they fit the area. The comparison is left to
-                // IsAlmostGreater, which presumably allows a small tolerance so that, for example,
-                // a 8.5 x 14 inch Legal fits an area stored as a slightly smaller value.
+                // Other sizes are offered when they fit the area. IsAlmostGreater allows 0.1 inch,
+                // so that, for example, a 8.5 x 14 inch Legal fits an area stored as a slightly
+                // smaller value.
                 RectangleF rectPaperSize = ScanSetting.GetPaperArea(ps);
                 if (ProjectUtility.IsAlmostGreater(szAvailableArea, rectPaperSize))
                 {

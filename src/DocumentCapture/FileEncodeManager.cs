@@ -749,8 +749,7 @@ namespace DocumentCapture
 					this.directoryCounter[directoryName] = counter.Counter;
 				}
 
-				name = this.NamingScheme.ToString();
-				return name;
+				return this.NamingScheme.ToString();
 			}
 
 			private string FindNewOverflowName(string extension, string name)
